@@ -11,6 +11,7 @@ using Amazon.Translate.Model;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TextType = Amazon.Polly.TextType;
 
 
 namespace TranslateMobile
