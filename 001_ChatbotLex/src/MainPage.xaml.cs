@@ -152,6 +152,7 @@ namespace ChatbotLex
                 }
             }
             AjoutDeuxLignes(coral, strlexresponsetoshow, true);
+            lireMessage(strlexresponsetoshow);
         }
 
         // Méthode qui sera appelée pour lire la réponse de Lex
