@@ -9,7 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Threading.Tasks;
 
 using Amazon.Runtime;
@@ -28,7 +27,7 @@ namespace Amazon.Translate
     {
         public AmazonTranslateClient(AWSCredentials credentials, RegionEndpoint region) { }
 
-        public Task<GetTerminologyResponse> GetTerminologyAsync(GetTerminologyRequest request, CancellationToken cancellationToken = default)
+        public Task<GetTerminologyResponse> GetTerminologyAsync(GetTerminologyRequest request)
         {
             Terminology terminology = Terminology.Read(request.Name);
             return Task.FromResult(new GetTerminologyResponse
@@ -37,7 +36,7 @@ namespace Amazon.Translate
             });
         }
 
-        public Task<TranslateTextResponse> TranslateTextAsync(TranslateTextRequest request, CancellationToken cancellationToken = default)
+        public Task<TranslateTextResponse> TranslateTextAsync(TranslateTextRequest request)
         {
             List<Terminology> terminologies = request.TerminologyNames.Select(Terminology.Read).ToList();
             string text = request.Text;
