@@ -19,7 +19,7 @@ namespace Amazon.Polly
         public static readonly LanguageCode EsES = new LanguageCode("es-ES");
         public static readonly LanguageCode EnUS = new LanguageCode("en-US");
 
-        public LanguageCode(string value) : base(value) { }
+        private LanguageCode(string value) : base(value) { }
     }
 
     public class VoiceId : ConstantClass
@@ -30,19 +30,19 @@ namespace Amazon.Polly
         public static readonly VoiceId Miguel = new VoiceId("Miguel");
         public static readonly VoiceId Joey = new VoiceId("Joey");
 
-        public VoiceId(string value) : base(value) { }
+        private VoiceId(string value) : base(value) { }
     }
 
     public class TextType : ConstantClass
     {
         public static readonly TextType Text = new TextType("text");
 
-        public TextType(string value) : base(value) { }
+        private TextType(string value) : base(value) { }
     }
 
     public class OutputFormat : ConstantClass
     {
-        public OutputFormat(string value) : base(value) { }
+        private OutputFormat(string value) : base(value) { }
 
         public static implicit operator OutputFormat(string value) => new OutputFormat(value);
     }

@@ -20,7 +20,7 @@ namespace Amazon.Translate
     {
         public static readonly TerminologyDataFormat CSV = new TerminologyDataFormat("CSV");
 
-        public TerminologyDataFormat(string value) : base(value) { }
+        private TerminologyDataFormat(string value) : base(value) { }
     }
 
     public class AmazonTranslateClient
