@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts TranslateMobile here: the Polly speech stand-in in the background, then the host with this
 # script's arguments ("texte" [langue source] [langue destination]), then stops the stand-in.
-# Needs espeak-ng and lame: apt-get install -y espeak-ng lame
+# Needs espeak-ng and lame: apt-get update && apt-get install -y espeak-ng lame
 set -euo pipefail
 cd "$(dirname "$0")/.."
 export POLLY_STUB_PORT="${POLLY_STUB_PORT:-8701}"

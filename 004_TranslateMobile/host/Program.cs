@@ -21,8 +21,11 @@ namespace TranslateMobile.Host
             var page = (MainPage)new App().MainPage;
 
             page.FindByName<Editor>("txtSource").Text = args.ElementAtOrDefault(0);
-            page.FindByName<Picker>("pkrSource").SelectedItem = args.ElementAtOrDefault(1);
-            page.FindByName<Picker>("pkrDest").SelectedItem = args.ElementAtOrDefault(2);
+            // A user chooses a language by its place in the list; a name that the list lacks leaves the picker unchosen.
+            Picker pkrSource = page.FindByName<Picker>("pkrSource");
+            pkrSource.SelectedIndex = pkrSource.Items.IndexOf(args.ElementAtOrDefault(1));
+            Picker pkrDest = page.FindByName<Picker>("pkrDest");
+            pkrDest.SelectedIndex = pkrDest.Items.IndexOf(args.ElementAtOrDefault(2));
 
             Button btnTrad = page.FindByName<Button>("btnTrad");
             if (!btnTrad.IsEnabled)
