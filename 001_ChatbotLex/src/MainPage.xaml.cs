@@ -151,6 +151,7 @@ namespace ChatbotLex
                     strlexresponsetoshow = lexResponse.DialogState.ToString();
                 }
             }
+            strlexresponsetoshow = await TraduireTextMessage(strlexresponsetoshow, "en", "fr");
             AjoutDeuxLignes(coral, strlexresponsetoshow, true);
             lireMessage(strlexresponsetoshow);
         }
