@@ -125,7 +125,7 @@ namespace ChatbotLex
             }
 
             string strlexresponsetoshow = "";
-            // A reply with a message is shown as is. Only a reply without one is treated as the
+            // A reply with a message shows that message, translated into French like any reply before it is shown and read. Only a reply without one is treated as the
             // end of the dialogue.
             if (lexResponse.Message != null)
             {
