@@ -19,6 +19,8 @@ namespace TranslateMobile.Host
             FormsStub.Init();
             DependencyService.Register<MainPage.ITextToSpeech, LecteurAudio>();
             var page = (MainPage)new App().MainPage;
+            // The platform shows the page; an alert that the page raised before that is shown then.
+            page.IsPlatformEnabled = true;
 
             page.FindByName<Editor>("txtSource").Text = args.ElementAtOrDefault(0);
             // A user chooses a language by its place in the list; a name that the list lacks leaves the picker unchosen.

@@ -95,7 +95,16 @@ namespace TranslateMobile
                 Name = NomTerminologie,
                 TerminologyDataFormat = FormatTerminologie
             };
-            var termResponse = await translateClient.GetTerminologyAsync(termRequest);
+            GetTerminologyResponse termResponse;
+            try
+            {
+                termResponse = await translateClient.GetTerminologyAsync(termRequest);
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Erreur", ex.Message, "OK");
+                return;
+            }
 
             foreach (String lang in termResponse.TerminologyProperties.TargetLanguageCodes)
             {
@@ -142,7 +151,16 @@ namespace TranslateMobile
                 TerminologyNames = terminologie
             };
 
-            TranslateTextResponse textResponse = await translateClient.TranslateTextAsync(translateRequest);
+            TranslateTextResponse textResponse;
+            try
+            {
+                textResponse = await translateClient.TranslateTextAsync(translateRequest);
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Erreur", ex.Message, "OK");
+                return;
+            }
 
             txtDest.Text = textResponse.TranslatedText;
 
@@ -158,7 +176,7 @@ namespace TranslateMobile
                     voiceId = VoiceId.Mathieu;
                     break;
                 case "en":
-                    languageCode = LanguageCode.EnGB;
+                    languageCode = LanguageCode.EnUS;
                     voiceId = VoiceId.Matthew;
                     break;
                 case "de":
@@ -166,7 +184,7 @@ namespace TranslateMobile
                     voiceId = VoiceId.Hans;
                     break;
                 case "es":
-                    languageCode = LanguageCode.EsES;
+                    languageCode = LanguageCode.EsUS;
                     voiceId = VoiceId.Miguel;
                     break;
                 default:

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 using Stubs.FormsPlatform;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace TranslateMobile.Tests
@@ -24,6 +26,7 @@ namespace TranslateMobile.Tests
             FormsStub.Init();
             DependencyService.RegisterSingleton<MainPage.ITextToSpeech>(lecteur);
             page = (MainPage)new App().MainPage;
+            page.IsPlatformEnabled = true;
         }
 
         private T Controle<T>(string nom) where T : Element => page.FindByName<T>(nom);
@@ -49,11 +52,11 @@ namespace TranslateMobile.Tests
         }
 
         [Theory]
-        [InlineData("Anglais", "Je vais de London à Munich", "Matthew")]
-        [InlineData("Allemand", "Je vais de London à München", "Hans")]
-        [InlineData("Espagnol", "Je vais de Londres à Múnich", "Miguel")]
-        [InlineData("Italien", "Je vais de Londra à Monaco di Baviera", "Joey")]
-        public void TraduirePutsTheTermsInAndReadsTheTranslationInTheTargetVoice(string destination, string traduction, string voix)
+        [InlineData("Anglais", "Je vais de London à Munich", "Matthew", "en-US")]
+        [InlineData("Allemand", "Je vais de London à München", "Hans", "de-DE")]
+        [InlineData("Espagnol", "Je vais de Londres à Múnich", "Miguel", "es-US")]
+        [InlineData("Italien", "Je vais de Londra à Monaco di Baviera", "Joey", "en-US")]
+        public void TraduirePutsTheTermsInAndReadsTheTranslationInTheTargetVoice(string destination, string traduction, string voix, string langueVoix)
         {
             Controle<Editor>("txtSource").Text = "Je vais de Londres à Munich";
             Controle<Picker>("pkrSource").SelectedItem = "Français";
@@ -65,6 +68,34 @@ namespace TranslateMobile.Tests
             string url = Assert.Single(lecteur.URLs);
             Assert.Contains("Text=" + Uri.EscapeDataString(traduction), url);
             Assert.Contains("VoiceId=" + voix, url);
+            // Polly refuses a language code that the voice doesn't speak.
+            Assert.Contains("LanguageCode=" + langueVoix, url);
+        }
+
+        [Fact]
+        public void ATranslateErrorIsShownInAnAlertWhenThePageOpensAndOnTraduire()
+        {
+            var alertes = new List<string>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, alerte) => alertes.Add(alerte.Message));
+            // Translate fails on every call once the terminology is gone.
+            Environment.SetEnvironmentVariable("TRANSLATE_TERMINOLOGY_DIR", Directory.CreateTempSubdirectory().FullName);
+            try
+            {
+                Controle<Picker>("pkrSource").SelectedItem = "Français";
+                Controle<Picker>("pkrDest").SelectedItem = "Anglais";
+                Controle<Button>("btnTrad").SendClicked();
+
+                new App().MainPage.IsPlatformEnabled = true;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TRANSLATE_TERMINOLOGY_DIR", null);
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            }
+
+            Assert.Equal(2, alertes.Count);
+            Assert.All(alertes, message => Assert.Contains("nomspropres does not exist", message));
+            Assert.Empty(lecteur.URLs);
         }
     }
 }

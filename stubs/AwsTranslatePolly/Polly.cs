@@ -14,9 +14,8 @@ namespace Amazon.Polly
     public class LanguageCode : ConstantClass
     {
         public static readonly LanguageCode FrFR = new LanguageCode("fr-FR");
-        public static readonly LanguageCode EnGB = new LanguageCode("en-GB");
         public static readonly LanguageCode DeDE = new LanguageCode("de-DE");
-        public static readonly LanguageCode EsES = new LanguageCode("es-ES");
+        public static readonly LanguageCode EsUS = new LanguageCode("es-US");
         public static readonly LanguageCode EnUS = new LanguageCode("en-US");
 
         private LanguageCode(string value) : base(value) { }

@@ -1,5 +1,6 @@
 // Stand-in for a Xamarin.Forms platform (Android, iOS, GTK), none of which is served here.
-// It lets the app's shared code run on .NET: work runs on the calling thread, nothing is rendered.
+// It lets the app's shared code run on .NET: work runs on the calling thread, nothing is rendered, and
+// a page's alerts are printed.
 using System;
 using System.IO;
 using System.Reflection;
@@ -18,6 +19,13 @@ namespace Stubs.FormsPlatform
         {
             Device.PlatformServices = new FormsStub();
             DependencyService.Register<ISystemResourcesProvider, FormsStub>();
+            // A platform shows a page's alerts; this one prints them and answers with the cancel button.
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(typeof(FormsStub), Page.AlertSignalName);
+            MessagingCenter.Subscribe<Page, AlertArguments>(typeof(FormsStub), Page.AlertSignalName, (page, alert) =>
+            {
+                Console.WriteLine(alert.Title + " : " + alert.Message);
+                alert.SetResult(false);
+            });
         }
 
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();

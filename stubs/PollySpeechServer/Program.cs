@@ -9,7 +9,7 @@ using System.Text.Json;
 
 var voices = new Dictionary<string, string>
 {
-    ["fr-FR"] = "fr-fr", ["en-GB"] = "en-gb", ["de-DE"] = "de", ["es-ES"] = "es", ["en-US"] = "en-us"
+    ["fr-FR"] = "fr-fr", ["de-DE"] = "de", ["es-US"] = "es-419", ["en-US"] = "en-us"
 };
 string port = Environment.GetEnvironmentVariable("POLLY_STUB_PORT") ?? "8701";
 var listener = new HttpListener();
