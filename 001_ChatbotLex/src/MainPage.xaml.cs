@@ -67,7 +67,17 @@ namespace ChatbotLex
         {
             AjoutDeuxLignes(lightblue, txtMessage.Text, false);
             // Translation is awaited first because the bot receives only the English text.
-            string te = await TraduireTextMessage(txtMessage.Text, "fr", "en");
+            string te;
+            try
+            {
+                te = await TraduireTextMessage(txtMessage.Text, "fr", "en");
+            }
+            catch (Exception ex)
+            {
+                MessageDialog messageDlg = new MessageDialog(ex.Message);
+                await messageDlg.ShowAsync();
+                return;
+            }
             texteTraduit = te;
             // This call is not awaited, so the input box is cleared and refocused before the bot's
             // reply arrives.
@@ -117,7 +127,7 @@ namespace ChatbotLex
 
                 lexRequest = null;
             }
-            catch (AmazonLexException ex)
+            catch (Exception ex)
             {
                 MessageDialog messageDlg = new MessageDialog(ex.Message);
                 await messageDlg.ShowAsync();
@@ -151,7 +161,16 @@ namespace ChatbotLex
                     strlexresponsetoshow = lexResponse.DialogState.ToString();
                 }
             }
-            strlexresponsetoshow = await TraduireTextMessage(strlexresponsetoshow, "en", "fr");
+            try
+            {
+                strlexresponsetoshow = await TraduireTextMessage(strlexresponsetoshow, "en", "fr");
+            }
+            catch (Exception ex)
+            {
+                MessageDialog messageDlg = new MessageDialog(ex.Message);
+                await messageDlg.ShowAsync();
+                return;
+            }
             AjoutDeuxLignes(coral, strlexresponsetoshow, true);
             lireMessage(strlexresponsetoshow);
         }
