@@ -96,7 +96,14 @@ namespace PollyEtTranslate
 
                     TransGetJobResponse = await TransClientAWS.GetTranscriptionJobAsync(TransGetJobRequest);
                 }
-                while (TransGetJobResponse.TranscriptionJob.TranscriptionJobStatus != TranscriptionJobStatus.COMPLETED);
+                while (TransGetJobResponse.TranscriptionJob.TranscriptionJobStatus != TranscriptionJobStatus.COMPLETED && TransGetJobResponse.TranscriptionJob.TranscriptionJobStatus != TranscriptionJobStatus.FAILED);
+                // A failed job writes no result; it is deleted so that the next click can reuse its
+                // name, and its reason is shown as a Transcribe error.
+                if (TransGetJobResponse.TranscriptionJob.TranscriptionJobStatus == TranscriptionJobStatus.FAILED)
+                {
+                    await TransClientAWS.DeleteTranscriptionJobAsync(new DeleteTranscriptionJobRequest { TranscriptionJobName = "trans" });
+                    throw new AmazonTranscribeServiceException(TransGetJobResponse.TranscriptionJob.FailureReason);
+                }
                 
                 // Récupération du résultat sur le bucket AWS S3
                 var getRequest = new GetObjectRequest
@@ -111,6 +118,7 @@ namespace PollyEtTranslate
                 StreamReader sr = new StreamReader(stm);
                 // The whole JSON document is read into memory before parsing.
                 var jsonResult = JObject.Parse(sr.ReadToEnd().ToString());
+                sr.Dispose();
 
                 // On récupère la transcription
                 txtTranscrit.Text = (string)jsonResult["results"]["transcripts"][0]["transcript"];
@@ -135,13 +143,13 @@ namespace PollyEtTranslate
                 var jobResponse = await TransClientAWS.DeleteTranscriptionJobAsync(JobRequest);
             }
 
-            catch (AmazonTranscribeServiceException ex)
+            catch (Exception ex)
             {
                var DialogFunction = new MessageDialog(ex.Message);
                 await DialogFunction.ShowAsync();
             }
-            // This runs after the try block finishes and after a handled Transcribe error, so the
-            // cursor returns to an arrow in both cases.
+            // This runs after the try block finishes and after a handled error, so the cursor
+            // returns to an arrow in both cases.
             Window.Current.CoreWindow.PointerCursor = new CoreCursor(CoreCursorType.Arrow, 1);
         }
         #endregion
@@ -201,9 +209,17 @@ namespace PollyEtTranslate
                 TargetLanguageCode = "en",
                 Text = txtSource
             };
-            // A failure here is not caught, so the cursor stays on wait.
-            var TradResult = await TradClientAWS.TranslateTextAsync(TradRequest);
-            txtTraduit.Text = TradResult.TranslatedText;
+            // A failure here is shown in a dialog, and the cursor returns to an arrow either way.
+            try
+            {
+                var TradResult = await TradClientAWS.TranslateTextAsync(TradRequest);
+                txtTraduit.Text = TradResult.TranslatedText;
+            }
+            catch (Exception ex)
+            {
+                var DialogFunction = new MessageDialog(ex.Message);
+                await DialogFunction.ShowAsync();
+            }
             Window.Current.CoreWindow.PointerCursor = new CoreCursor(CoreCursorType.Arrow, 1);
         }
         #endregion
@@ -263,7 +279,19 @@ namespace PollyEtTranslate
                 Text = txtSource
             };
             // The translated text goes straight to speech and is never shown in txtTraduit.
-            var TradResult = await TradClientAWS.TranslateTextAsync(TradRequest);
+            TranslateTextResponse TradResult;
+            try
+            {
+                TradResult = await TradClientAWS.TranslateTextAsync(TradRequest);
+            }
+            catch (Exception ex)
+            {
+                // Nothing is read when the translation fails: the error is shown instead.
+                var DialogFunction = new MessageDialog(ex.Message);
+                await DialogFunction.ShowAsync();
+                Window.Current.CoreWindow.PointerCursor = new CoreCursor(CoreCursorType.Arrow, 1);
+                return;
+            }
 
             // Lecture
             var request = new SynthesizeSpeechRequest
