@@ -159,8 +159,10 @@ namespace Comprehend
             proCompJob.Value = 0;
 
             // The reader receives the output URI from the finished job's properties, not the
-            // output bucket that was picked.
-            LireLangueOutput(responseDescribe.DominantLanguageDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+            // output bucket that was picked. A job that failed or was stopped has no output, and its
+            // status stays shown.
+            if (responseDescribe.DominantLanguageDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
+                LireLangueOutput(responseDescribe.DominantLanguageDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
 
         }
         private async void LireLangueOutput(string strS3Uri)
@@ -177,11 +179,13 @@ namespace Comprehend
             Stream responseStream = new GZipInputStream(response.ResponseStream);
             StreamReader reader = new StreamReader(responseStream);
             string text = reader.ReadToEnd();
+            reader.Dispose();
             // The gzip stream only removes the outer compression; the tar header bytes still come
             // before the JSON, so everything before the first "{" is cut off before parsing.
             text = text.Substring(text.IndexOf("{"));
-            JObject languages = JObject.Parse(text);
-            var langues = from l in languages["Languages"] select new { LanguageCode = (string)l["LanguageCode"], Score = (float)l["Score"] };
+            // Each document's result is a JSON line of its own, so every line that holds an object is parsed.
+            var documents = from line in text.Split('\n') where line.StartsWith("{") select JObject.Parse(line);
+            var langues = from languages in documents from l in languages["Languages"] select new { LanguageCode = (string)l["LanguageCode"], Score = (float)l["Score"] };
 
             // The comparison is strict, so on a tie the first language is kept; if the list is
             // empty or every score is 0, an empty string is shown.
@@ -299,7 +303,8 @@ namespace Comprehend
             } while (responseDescribe.SentimentDetectionJobProperties.JobStatus == JobStatus.IN_PROGRESS || responseDescribe.SentimentDetectionJobProperties.JobStatus == JobStatus.SUBMITTED);
             proCompJob.Value = 0;
 
-            LireSentOutput(responseDescribe.SentimentDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+            if (responseDescribe.SentimentDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
+                LireSentOutput(responseDescribe.SentimentDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
 
         }
 
@@ -317,9 +322,10 @@ namespace Comprehend
             Stream responseStream = new GZipInputStream(response.ResponseStream);
             StreamReader reader = new StreamReader(responseStream);
             string text = reader.ReadToEnd();
+            reader.Dispose();
             text = text.Substring(text.IndexOf("{"));
-            JObject langue = JObject.Parse(text);
-            txtCompLangue.Text = langue["Sentiment"].ToString();
+            var documents = from line in text.Split('\n') where line.StartsWith("{") select JObject.Parse(line);
+            txtCompLangue.Text = string.Join(", ", from langue in documents select langue["Sentiment"].ToString());
         }
 
         private async void BtnEntites_Click(object sender, RoutedEventArgs e)
@@ -461,7 +467,8 @@ namespace Comprehend
             } while (responseDescribe.EntitiesDetectionJobProperties.JobStatus == JobStatus.IN_PROGRESS || responseDescribe.EntitiesDetectionJobProperties.JobStatus == JobStatus.SUBMITTED);
             proCompJob.Value = 0;
 
-            LireEntitesOutput(responseDescribe.EntitiesDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+            if (responseDescribe.EntitiesDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
+                LireEntitesOutput(responseDescribe.EntitiesDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
 
         }
 
@@ -479,10 +486,11 @@ namespace Comprehend
             Stream responseStream = new GZipInputStream(response.ResponseStream); //Unzip the output
             StreamReader reader = new StreamReader(responseStream);
             string text = reader.ReadToEnd(); //Convert it to a string and get the whole representation of the data                                  
+            reader.Dispose();
             text = text.Substring(text.IndexOf("{")); //Get rid of data before "{" (List)
-            JObject entities = JObject.Parse(text); //Finally cast it to an object easier to read with a library (https://www.newtonsoft.com/json/help/html/N_Newtonsoft_Json_Linq.htm)
+            var documents = from line in text.Split('\n') where line.StartsWith("{") select JObject.Parse(line); //Finally cast each document's line to an object easier to read with a library (https://www.newtonsoft.com/json/help/html/N_Newtonsoft_Json_Linq.htm)
             // Each entity is shown as its type and its matched text.
-            var entitesList = from e in entities["Entities"] select new { Name = e["Type"], Data = e["Text"] }; //Use of a Linq statement to appear the JSON file like desired https://support.microsoft.com/fr-fr/office/comment-utiliser-linq-to-xml-avec-si-chier-xml-88385e62-b11e-4c07-a9f0-dd619ccc2c98
+            var entitesList = from entities in documents from e in entities["Entities"] select new { Name = e["Type"], Data = e["Text"] }; //Use of a Linq statement to appear the JSON file like desired https://support.microsoft.com/fr-fr/office/comment-utiliser-linq-to-xml-avec-si-chier-xml-88385e62-b11e-4c07-a9f0-dd619ccc2c98
             grdCompData.ItemsSource = entitesList;
         }
 
@@ -541,7 +549,8 @@ namespace Comprehend
             } while (responseDescribe.KeyPhrasesDetectionJobProperties.JobStatus == JobStatus.IN_PROGRESS || responseDescribe.KeyPhrasesDetectionJobProperties.JobStatus == JobStatus.SUBMITTED);
             proCompJob.Value = 0;
 
-            LirePhrasesOutput(responseDescribe.KeyPhrasesDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+            if (responseDescribe.KeyPhrasesDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
+                LirePhrasesOutput(responseDescribe.KeyPhrasesDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
         }
 
         private async void LirePhrasesOutput(string strS3Uri)
@@ -558,11 +567,12 @@ namespace Comprehend
             Stream responseStream = new GZipInputStream(response.ResponseStream);
             StreamReader reader = new StreamReader(responseStream);
             string text = reader.ReadToEnd();
+            reader.Dispose();
             text = text.Substring(text.IndexOf("{"));
-            JObject entities = JObject.Parse(text);
+            var documents = from line in text.Split('\n') where line.StartsWith("{") select JObject.Parse(line);
             // An empty Name keeps the same two columns as the entity results, since both fill the
             // same grid.
-            var entitesList = from e in entities["KeyPhrases"] select new { Name = "", Data = e["Text"] }; //Empty String due to using the same GridView (same columns)
+            var entitesList = from entities in documents from e in entities["KeyPhrases"] select new { Name = "", Data = e["Text"] }; //Empty String due to using the same GridView (same columns)
             grdCompData.ItemsSource = entitesList;
 
         }
@@ -621,7 +631,8 @@ namespace Comprehend
             } while (responseDescribe.DocumentClassificationJobProperties.JobStatus == JobStatus.IN_PROGRESS || responseDescribe.DocumentClassificationJobProperties.JobStatus == JobStatus.SUBMITTED);
             proCompJob.Value = 0;
 
-            LireClassOutput(responseDescribe.DocumentClassificationJobProperties.OutputDataConfig.S3Uri.ToString());
+            if (responseDescribe.DocumentClassificationJobProperties.JobStatus == JobStatus.COMPLETED)
+                LireClassOutput(responseDescribe.DocumentClassificationJobProperties.OutputDataConfig.S3Uri.ToString());
         }
 
         private async void LireClassOutput(string strS3Uri)
@@ -662,6 +673,7 @@ namespace Comprehend
                 text = reader.ReadLine().ToString();
                 i++;
             } while (!reader.EndOfStream);
+            reader.Dispose();
         }
 
         private void BtnChoixImage_Click(object sender, RoutedEventArgs e)
@@ -687,11 +699,13 @@ namespace Comprehend
                 // CopyTo reads from the file stream's current position, which is its start here
                 // because it was just opened.
                 stream.CopyTo(myMemoryStream);
+                stream.Dispose();
 
                 // The converter writes the stream's bytes as a byte array, which Newtonsoft.Json
                 // serializes as a base64 string, so the request body is one JSON string rather
                 // than the raw image.
                 string json = JsonConvert.SerializeObject(myMemoryStream, Newtonsoft.Json.Formatting.None, new MemoryStreamJsonConverter());
+                myMemoryStream.Dispose();
 
                 MemoryStream requestBody = new MemoryStream(Encoding.UTF8.GetBytes(json));
 
@@ -783,7 +797,8 @@ namespace Comprehend
             } while (responseDescribe.EntitiesDetectionJobProperties.JobStatus == JobStatus.IN_PROGRESS || responseDescribe.EntitiesDetectionJobProperties.JobStatus == JobStatus.SUBMITTED);
             proCompJob.Value = 0;
 
-            LireCustomEntitesOutput(responseDescribe.EntitiesDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+            if (responseDescribe.EntitiesDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
+                LireCustomEntitesOutput(responseDescribe.EntitiesDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
 
         }
 
@@ -822,6 +837,7 @@ namespace Comprehend
                 text = reader.ReadLine().ToString();
                 i++;
             } while (!reader.EndOfStream);
+            reader.Dispose();
         }
 
         /// <summary>
