@@ -68,7 +68,17 @@ namespace Comprehend
             // s3Clt is created here and used later by every output reader, so the readers depend
             // on this call having run first.
             s3Clt = new AmazonS3Client(AWSCred, AWSreg);
-            ListBucketsResponse response = await s3Clt.ListBucketsAsync();
+            ListBucketsResponse response;
+            try
+            {
+                response = await s3Clt.ListBucketsAsync();
+            }
+            catch (Exception ex)
+            {
+                var messageDialog = new MessageDialog(ex.Message);
+                await messageDialog.ShowAsync();
+                return;
+            }
 
             foreach (S3Bucket bucket in response.Buckets)
             {
@@ -79,8 +89,16 @@ namespace Comprehend
 
         private async void BtnCompLangue_Click(object sender, RoutedEventArgs e)
         {
-            await DetectLangue(txtInput.Text);
-            txtInputLangue.Text = "Langue du texte = " + strOut;
+            try
+            {
+                await DetectLangue(txtInput.Text);
+                txtInputLangue.Text = "Langue du texte = " + strOut;
+            }
+            catch (Exception ex)
+            {
+                var messageDialog = new MessageDialog(ex.Message);
+                await messageDialog.ShowAsync();
+            }
         }
 
         private async Task DetectLangue(string strIn)
@@ -212,8 +230,16 @@ namespace Comprehend
 
         private async void BtnSentiment_Click(object sender, RoutedEventArgs e)
         {
-            await DetectSentiment(txtInput.Text);
-            txtInputLangue.Text = "Sentiment dominant du texte : " + strOut;
+            try
+            {
+                await DetectSentiment(txtInput.Text);
+                txtInputLangue.Text = "Sentiment dominant du texte : " + strOut;
+            }
+            catch (Exception ex)
+            {
+                var messageDialog = new MessageDialog(ex.Message);
+                await messageDialog.ShowAsync();
+            }
         }
 
         private async Task DetectSentiment(string strIn)
@@ -330,8 +356,16 @@ namespace Comprehend
 
         private async void BtnEntites_Click(object sender, RoutedEventArgs e)
         {
-            await DetectEntite(txtInput.Text);
-            txtInputLangue.Text = "Langue du texte : " + strOut;
+            try
+            {
+                await DetectEntite(txtInput.Text);
+                txtInputLangue.Text = "Langue du texte : " + strOut;
+            }
+            catch (Exception ex)
+            {
+                var messageDialog = new MessageDialog(ex.Message);
+                await messageDialog.ShowAsync();
+            }
         }
 
         private async Task DetectEntite(string strIn)
@@ -355,8 +389,16 @@ namespace Comprehend
 
         private async void btnPhrase_Click(object sender, RoutedEventArgs e)
         {
-            await DetectPhrase(txtInput.Text);
-            txtInputLangue.Text = strOut;
+            try
+            {
+                await DetectPhrase(txtInput.Text);
+                txtInputLangue.Text = strOut;
+            }
+            catch (Exception ex)
+            {
+                var messageDialog = new MessageDialog(ex.Message);
+                await messageDialog.ShowAsync();
+            }
         }
 
         private async Task DetectPhrase(string strIn)
@@ -388,8 +430,16 @@ namespace Comprehend
         private async void BtnSyntaxe_Click(object sender, RoutedEventArgs e)
         {
 
-            await DetectSyntaxe(txtInput.Text);
-            txtInputLangue.Text = "Langue du texte : " + strOut;
+            try
+            {
+                await DetectSyntaxe(txtInput.Text);
+                txtInputLangue.Text = "Langue du texte : " + strOut;
+            }
+            catch (Exception ex)
+            {
+                var messageDialog = new MessageDialog(ex.Message);
+                await messageDialog.ShowAsync();
+            }
 
         }
 
@@ -733,7 +783,7 @@ namespace Comprehend
                     txtSageMakerResponse.Text = new StreamReader(response.Body).ReadToEnd();
 
                 }
-                catch (TaskCanceledException e)
+                catch (Exception e)
                 {
                     var messageDialog = new MessageDialog(e.ToString());
                     await messageDialog.ShowAsync();
