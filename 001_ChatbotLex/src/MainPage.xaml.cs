@@ -37,7 +37,7 @@ namespace ChatbotLex
         private static AmazonTranslateClient translateClient = new AmazonTranslateClient(AWSCred, AWSreg);
         private static AmazonPollyClient pollyClient = new AmazonPollyClient(AWSCred, AWSreg);
 
-        private int l = 0;
+        private int prochaineLigne = 0;
         /// <summary>
         /// A fixed user ID keeps every send in one Lex session, so slot values gathered in earlier
         /// messages carry over to later ones.
@@ -53,8 +53,8 @@ namespace ChatbotLex
         /// <summary>
         /// Light blue marks the user's messages and coral marks the bot's replies.
         /// </summary>
-        private Color lightblue = new Color { A = 255, R = 173, G = 216, B = 230 };
-        private Color coral = new Color { A = 255, R = 255, G = 127, B = 80 };
+        private Color lightblue = Colors.LightBlue;
+        private Color coral = Colors.Coral;
         public MainPage()
         {
             this.InitializeComponent();
@@ -67,10 +67,9 @@ namespace ChatbotLex
         {
             AjoutDeuxLignes(lightblue, txtMessage.Text, false);
             // Translation is awaited first because the bot receives only the English text.
-            string te;
             try
             {
-                te = await TraduireTextMessage(txtMessage.Text, "fr", "en");
+                texteTraduit = await TraduireTextMessage(txtMessage.Text, "fr", "en");
             }
             catch (Exception ex)
             {
@@ -78,10 +77,9 @@ namespace ChatbotLex
                 await messageDlg.ShowAsync();
                 return;
             }
-            texteTraduit = te;
             // This call is not awaited, so the input box is cleared and refocused before the bot's
             // reply arrives.
-            GetLexPresponse(texteTraduit + " ");
+            GetLexResponse(texteTraduit + " ");
 
             
             // Effacement des éléments de saisie
@@ -94,7 +92,6 @@ namespace ChatbotLex
         {
             TranslateTextRequest translateRequest;
             TranslateTextResponse translateResponse;
-            string result;
 
             // Traduire les textes qui doivent l'être
             translateRequest = new TranslateTextRequest
@@ -105,12 +102,11 @@ namespace ChatbotLex
                 TerminologyNames = termino
             };
             translateResponse = await translateClient.TranslateTextAsync(translateRequest);
-            result = translateResponse.TranslatedText;
-            return result;
+            return translateResponse.TranslatedText;
         }
 
         // Méthode qui sera appelée pour envoyer les messages à lex
-        private async void GetLexPresponse(string txtInputLex)
+        private async void GetLexResponse(string txtInputLex)
         {
             try 
             {
@@ -135,8 +131,9 @@ namespace ChatbotLex
             }
 
             string strlexresponsetoshow = "";
-            // A reply with a message shows that message, translated into French like any reply before it is shown and read. Only a reply without one is treated as the
-            // end of the dialogue.
+            // A reply with a message shows that message. Only a reply without one is treated as the
+            // end of the dialogue. Either way the reply is translated into French before it is
+            // shown and read.
             if (lexResponse.Message != null)
             {
                 strlexresponsetoshow = lexResponse.Message;
@@ -247,16 +244,16 @@ namespace ChatbotLex
             // bot's in 1–2, so they sit offset left and right and overlap in the middle.
             Grid.SetColumnSpan(uielement, 2);
 
-            Grid.SetRow(uielement, l);
+            Grid.SetRow(uielement, prochaineLigne);
             // Each message takes a bubble row and a 10-pixel spacer row, so the first message goes
             // in row 0, the second in row 2, and so on.
-            l = l + 2;
+            prochaineLigne = prochaineLigne + 2;
 
             grdChat.Children.Add(uielement);
 
             // On crée un espace entre les messages
-            Border spaceBoarder = new Border();
-            grdChat.Children.Add(spaceBoarder);
+            Border spaceBorder = new Border();
+            grdChat.Children.Add(spaceBorder);
         }
     }
 }
