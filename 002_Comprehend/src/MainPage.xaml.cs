@@ -180,7 +180,7 @@ namespace Comprehend
             // output bucket that was picked. A job that failed or was stopped has no output, and its
             // status stays shown.
             if (responseDescribe.DominantLanguageDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
-                LireLangueOutput(responseDescribe.DominantLanguageDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+                LireLangueOutput(responseDescribe.DominantLanguageDetectionJobProperties.OutputDataConfig.S3Uri);
 
         }
         private async void LireLangueOutput(string strS3Uri)
@@ -203,7 +203,7 @@ namespace Comprehend
             text = text.Substring(text.IndexOf("{"));
             // Each document's result is a JSON line of its own, so every line that holds an object is parsed.
             var documents = from line in text.Split('\n') where line.StartsWith("{") select JObject.Parse(line);
-            var langues = from languages in documents from l in languages["Languages"] select new { LanguageCode = (string)l["LanguageCode"], Score = (float)l["Score"] };
+            var langues = from document in documents from l in document["Languages"] select new { LanguageCode = (string)l["LanguageCode"], Score = (float)l["Score"] };
 
             // The comparison is strict, so on a tie the first language is kept; if the list is
             // empty or every score is 0, an empty string is shown.
@@ -287,7 +287,7 @@ namespace Comprehend
             string strJobName = "Job" + random.Next(0, 999999999) + random.Next(0, 999999999);
 
             // The sentiment job is always sent with "en", whatever the documents' language.
-            StartSentimentDetectionJobRequest StartSentimentDetectionJobRequest = new StartSentimentDetectionJobRequest
+            StartSentimentDetectionJobRequest startSentimentDetectionJobRequest = new StartSentimentDetectionJobRequest
             {
                 InputDataConfig = new InputDataConfig
                 {
@@ -302,7 +302,7 @@ namespace Comprehend
                 DataAccessRoleArn = dataAccessRoleARN,
                 LanguageCode = "en"
             };
-            StartSentimentDetectionJobResponse response = await comprehendClient.StartSentimentDetectionJobAsync(StartSentimentDetectionJobRequest);
+            StartSentimentDetectionJobResponse response = await comprehendClient.StartSentimentDetectionJobAsync(startSentimentDetectionJobRequest);
 
             DescribeSentimentDetectionJobRequest describeSentimentDetectionJobRequest = new DescribeSentimentDetectionJobRequest
             {
@@ -330,7 +330,7 @@ namespace Comprehend
             proCompJob.Value = 0;
 
             if (responseDescribe.SentimentDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
-                LireSentOutput(responseDescribe.SentimentDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+                LireSentOutput(responseDescribe.SentimentDetectionJobProperties.OutputDataConfig.S3Uri);
 
         }
 
@@ -351,7 +351,7 @@ namespace Comprehend
             reader.Dispose();
             text = text.Substring(text.IndexOf("{"));
             var documents = from line in text.Split('\n') where line.StartsWith("{") select JObject.Parse(line);
-            txtCompLangue.Text = string.Join(", ", from langue in documents select langue["Sentiment"].ToString());
+            txtCompLangue.Text = string.Join(", ", from document in documents select document["Sentiment"].ToString());
         }
 
         private async void BtnEntites_Click(object sender, RoutedEventArgs e)
@@ -518,7 +518,7 @@ namespace Comprehend
             proCompJob.Value = 0;
 
             if (responseDescribe.EntitiesDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
-                LireEntitesOutput(responseDescribe.EntitiesDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+                LireEntitesOutput(responseDescribe.EntitiesDetectionJobProperties.OutputDataConfig.S3Uri);
 
         }
 
@@ -540,7 +540,7 @@ namespace Comprehend
             text = text.Substring(text.IndexOf("{")); //Get rid of data before "{" (List)
             var documents = from line in text.Split('\n') where line.StartsWith("{") select JObject.Parse(line); //Finally cast each document's line to an object easier to read with a library (https://www.newtonsoft.com/json/help/html/N_Newtonsoft_Json_Linq.htm)
             // Each entity is shown as its type and its matched text.
-            var entitesList = from entities in documents from e in entities["Entities"] select new { Name = e["Type"], Data = e["Text"] }; //Use of a Linq statement to appear the JSON file like desired https://support.microsoft.com/fr-fr/office/comment-utiliser-linq-to-xml-avec-si-chier-xml-88385e62-b11e-4c07-a9f0-dd619ccc2c98
+            var entitesList = from document in documents from e in document["Entities"] select new { Name = e["Type"], Data = e["Text"] }; //Use of a Linq statement to appear the JSON file like desired https://support.microsoft.com/fr-fr/office/comment-utiliser-linq-to-xml-avec-si-chier-xml-88385e62-b11e-4c07-a9f0-dd619ccc2c98
             grdCompData.ItemsSource = entitesList;
         }
 
@@ -600,7 +600,7 @@ namespace Comprehend
             proCompJob.Value = 0;
 
             if (responseDescribe.KeyPhrasesDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
-                LirePhrasesOutput(responseDescribe.KeyPhrasesDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+                LirePhrasesOutput(responseDescribe.KeyPhrasesDetectionJobProperties.OutputDataConfig.S3Uri);
         }
 
         private async void LirePhrasesOutput(string strS3Uri)
@@ -622,8 +622,8 @@ namespace Comprehend
             var documents = from line in text.Split('\n') where line.StartsWith("{") select JObject.Parse(line);
             // An empty Name keeps the same two columns as the entity results, since both fill the
             // same grid.
-            var entitesList = from entities in documents from e in entities["KeyPhrases"] select new { Name = "", Data = e["Text"] }; //Empty String due to using the same GridView (same columns)
-            grdCompData.ItemsSource = entitesList;
+            var phrasesList = from document in documents from e in document["KeyPhrases"] select new { Name = "", Data = e["Text"] }; //Empty String due to using the same GridView (same columns)
+            grdCompData.ItemsSource = phrasesList;
 
         }
 
@@ -655,7 +655,7 @@ namespace Comprehend
             StartDocumentClassificationJobResponse response = await comprehendClient.StartDocumentClassificationJobAsync(startDocumentClassificationJobRequest);
 
 
-            DescribeDocumentClassificationJobRequest describeDocumentclassificationJobRequest = new DescribeDocumentClassificationJobRequest
+            DescribeDocumentClassificationJobRequest describeDocumentClassificationJobRequest = new DescribeDocumentClassificationJobRequest
             {
                 JobId = response.JobId
             };
@@ -665,7 +665,7 @@ namespace Comprehend
                 DocumentClassificationJobProperties = new DocumentClassificationJobProperties
                 {
                     JobName = strJobName,
-                    DataAccessRoleArn = "arn:aws:iam:"
+                    DataAccessRoleArn = dataAccessRoleARN
                 }
             };
 
@@ -676,13 +676,13 @@ namespace Comprehend
                 if (proCompJob.Value == 100)
                     proCompJob.Value = 10;
                 await Task.Delay(1000);
-                responseDescribe = await comprehendClient.DescribeDocumentClassificationJobAsync(describeDocumentclassificationJobRequest);
+                responseDescribe = await comprehendClient.DescribeDocumentClassificationJobAsync(describeDocumentClassificationJobRequest);
                 txtCompLangue.Text = responseDescribe.DocumentClassificationJobProperties.JobStatus;
             } while (responseDescribe.DocumentClassificationJobProperties.JobStatus == JobStatus.IN_PROGRESS || responseDescribe.DocumentClassificationJobProperties.JobStatus == JobStatus.SUBMITTED);
             proCompJob.Value = 0;
 
             if (responseDescribe.DocumentClassificationJobProperties.JobStatus == JobStatus.COMPLETED)
-                LireClassOutput(responseDescribe.DocumentClassificationJobProperties.OutputDataConfig.S3Uri.ToString());
+                LireClassOutput(responseDescribe.DocumentClassificationJobProperties.OutputDataConfig.S3Uri);
         }
 
         private async void LireClassOutput(string strS3Uri)
@@ -701,7 +701,7 @@ namespace Comprehend
 
             // The reader starts on the first line, before the loop, so the loop body always has a
             // line to test; i numbers the lines read, starting at 0.
-            string text = reader.ReadLine().ToString().TrimEnd();
+            string text = reader.ReadLine().TrimEnd();
             int i = 0;
             do
             {
@@ -720,7 +720,7 @@ namespace Comprehend
                         txtCustomClassOut.Text += string.Format("\n{0} - {1} - {2}%", i, c.Nom, (float)c.Score * 100);
                     }
                 }
-                text = reader.ReadLine().ToString();
+                text = reader.ReadLine();
                 i++;
             } while (!reader.EndOfStream);
             reader.Dispose();
@@ -761,7 +761,7 @@ namespace Comprehend
 
                 // A new runtime client is made for each prediction, using the same credentials and
                 // region as the other clients.
-                var inputBuilder = new AmazonSageMakerRuntimeClient(AWSCred, AWSreg);
+                var sageMakerClient = new AmazonSageMakerRuntimeClient(AWSCred, AWSreg);
 
                 var endpointRequest = new InvokeEndpointRequest
                 {
@@ -774,10 +774,10 @@ namespace Comprehend
 
 
                 InvokeEndpointResponse response;
-                // 3 - Displaying the prediction result
+                // Displaying the prediction result
                 try
                 {
-                    response = await inputBuilder.InvokeEndpointAsync(endpointRequest);
+                    response = await sageMakerClient.InvokeEndpointAsync(endpointRequest);
 
                     // The endpoint's response body is shown as returned, with no parsing.
                     txtSageMakerResponse.Text = new StreamReader(response.Body).ReadToEnd();
@@ -848,7 +848,7 @@ namespace Comprehend
             proCompJob.Value = 0;
 
             if (responseDescribe.EntitiesDetectionJobProperties.JobStatus == JobStatus.COMPLETED)
-                LireCustomEntitesOutput(responseDescribe.EntitiesDetectionJobProperties.OutputDataConfig.S3Uri.ToString());
+                LireCustomEntitesOutput(responseDescribe.EntitiesDetectionJobProperties.OutputDataConfig.S3Uri);
 
         }
 
@@ -866,7 +866,7 @@ namespace Comprehend
             Stream responseStream = new GZipInputStream(response.ResponseStream); //Unzip the output
             StreamReader reader = new StreamReader(responseStream);
 
-            string text = reader.ReadLine().ToString().TrimEnd();
+            string text = reader.ReadLine().TrimEnd();
             int i = 0;
             do
             {
@@ -884,7 +884,7 @@ namespace Comprehend
                         txtCustomClassOut.Text += string.Format("\n{0} - {1} - {2}%", i, ent.Nom, (float)ent.Score * 100);
                     }
                 }
-                text = reader.ReadLine().ToString();
+                text = reader.ReadLine();
                 i++;
             } while (!reader.EndOfStream);
             reader.Dispose();
