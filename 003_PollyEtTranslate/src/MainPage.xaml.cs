@@ -67,8 +67,7 @@ namespace PollyEtTranslate
                 AmazonS3Client S3ClientAWS = new AmazonS3Client(AWSCred, regAWS);
 
                 // Affichage du message d'attente
-                string strResultat = "Transcription en cours - Merci de patienter !";
-                txtTranscrit.Text = strResultat;
+                txtTranscrit.Text = "Transcription en cours - Merci de patienter !";
                 Media media = new Media();
                 // The audio file sits in the same bucket that receives the transcript.
                 media.MediaFileUri = "https://s3-eu-west-1.amazonaws.com/exvoix/Lecture.mp3";
@@ -82,7 +81,7 @@ namespace PollyEtTranslate
                     Media = media,
                     OutputBucketName = "exvoix" // Nom du bucket de résultat
                 };
-                var TransStartJobResponse = await TransClientAWS.StartTranscriptionJobAsync(TransRequest);
+                await TransClientAWS.StartTranscriptionJobAsync(TransRequest);
 
                 // On boucle jusqu'a ce que le résultat soit obtenu   
                 GetTranscriptionJobResponse TransGetJobResponse;
@@ -114,10 +113,9 @@ namespace PollyEtTranslate
                 // Transcribe writes its result to the output bucket under the job name plus
                 // ".json", so this key must stay in step with TranscriptionJobName "trans".
                 var getResponse = await S3ClientAWS.GetObjectAsync(getRequest);
-                Stream stm = getResponse.ResponseStream;
-                StreamReader sr = new StreamReader(stm);
+                StreamReader sr = new StreamReader(getResponse.ResponseStream);
                 // The whole JSON document is read into memory before parsing.
-                var jsonResult = JObject.Parse(sr.ReadToEnd().ToString());
+                var jsonResult = JObject.Parse(sr.ReadToEnd());
                 sr.Dispose();
 
                 // On récupère la transcription
@@ -131,7 +129,7 @@ namespace PollyEtTranslate
                 };
                 // The result file is removed so that a later run never reads an old transcript
                 // left under the same key.
-                var deleteResponse = await S3ClientAWS.DeleteObjectAsync(deleteRequest);
+                await S3ClientAWS.DeleteObjectAsync(deleteRequest);
 
                 // On purge la tache AWS Transcribe
                 DeleteTranscriptionJobRequest JobRequest = new DeleteTranscriptionJobRequest
@@ -140,13 +138,13 @@ namespace PollyEtTranslate
                 };
                 // Transcribe refuses to start a job whose name already exists, so the "trans" job
                 // is deleted here to let the next click reuse the same name.
-                var jobResponse = await TransClientAWS.DeleteTranscriptionJobAsync(JobRequest);
+                await TransClientAWS.DeleteTranscriptionJobAsync(JobRequest);
             }
 
             catch (Exception ex)
             {
-               var DialogFunction = new MessageDialog(ex.Message);
-                await DialogFunction.ShowAsync();
+               var messageDlg = new MessageDialog(ex.Message);
+                await messageDlg.ShowAsync();
             }
             // This runs after the try block finishes and after a handled error, so the cursor
             // returns to an arrow in both cases.
@@ -217,8 +215,8 @@ namespace PollyEtTranslate
             }
             catch (Exception ex)
             {
-                var DialogFunction = new MessageDialog(ex.Message);
-                await DialogFunction.ShowAsync();
+                var messageDlg = new MessageDialog(ex.Message);
+                await messageDlg.ShowAsync();
             }
             Window.Current.CoreWindow.PointerCursor = new CoreCursor(CoreCursorType.Arrow, 1);
         }
@@ -258,7 +256,7 @@ namespace PollyEtTranslate
         }
         #endregion
 
-        #region Gestion BP - Traduire et Lire Xoutput
+        #region Gestion BP - Traduire et Lire
         private void BtnTradEtLire_Click(object sender, RoutedEventArgs e)
         {
             TraduireEtLire(txtTranscrit.Text, "");
@@ -287,8 +285,8 @@ namespace PollyEtTranslate
             catch (Exception ex)
             {
                 // Nothing is read when the translation fails: the error is shown instead.
-                var DialogFunction = new MessageDialog(ex.Message);
-                await DialogFunction.ShowAsync();
+                var messageDlg = new MessageDialog(ex.Message);
+                await messageDlg.ShowAsync();
                 Window.Current.CoreWindow.PointerCursor = new CoreCursor(CoreCursorType.Arrow, 1);
                 return;
             }
