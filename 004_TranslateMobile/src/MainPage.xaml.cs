@@ -193,17 +193,13 @@ namespace TranslateMobile
                     break;
             }
 
-            string texteATraduire = textResponse.TranslatedText;
-            String outputFormat = "mp3";
-            TextType typeText = TextType.Text;
-
             var speechRequest = new SynthesizeSpeechRequest
             {
-                OutputFormat = outputFormat,
+                OutputFormat = OutputFormat.Mp3,
                 LanguageCode = languageCode,
                 VoiceId = voiceId,
-                Text = texteATraduire,
-                TextType = typeText
+                Text = textResponse.TranslatedText,
+                TextType = TextType.Text
             };
 
             var strURL = SynthesizeSpeechUtil.GeneratePresignedUrl(AWSCred, regAWS, speechRequest);

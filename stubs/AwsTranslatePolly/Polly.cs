@@ -41,9 +41,9 @@ namespace Amazon.Polly
 
     public class OutputFormat : ConstantClass
     {
-        private OutputFormat(string value) : base(value) { }
+        public static readonly OutputFormat Mp3 = new OutputFormat("mp3");
 
-        public static implicit operator OutputFormat(string value) => new OutputFormat(value);
+        private OutputFormat(string value) : base(value) { }
     }
 
     public static class SynthesizeSpeechUtil
